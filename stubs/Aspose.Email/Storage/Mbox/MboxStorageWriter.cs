@@ -21,19 +21,21 @@ namespace Aspose.Email.Storage.Mbox
     {
         // Latin-1 maps each byte to one character, so the message's bytes pass through unchanged.
         private static readonly Encoding Bytes = Encoding.GetEncoding("iso-8859-1");
-        private readonly FileStream file;
+        private readonly string path;
 
         /// <summary>
-        /// Creates the file, or with append adds to the end of an existing one.
+        /// Creates the file, or with append adds to the end of an existing one. The file is opened
+        /// only while a message is written, so it can be read at any time.
         /// </summary>
         public MboxrdStorageWriter(string path, bool append)
         {
-            file = new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
+            this.path = path;
+            new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write).Dispose();
         }
 
         /// <summary>
         /// Appends a "From " line with the sender and date, then the message with one more '>'
-        /// before each line that matches ^>*From , and flushes it to disk.
+        /// before each line that matches ^>*From , and closes the file.
         /// </summary>
         public override void WriteMessage(MailMessage message)
         {
@@ -53,14 +55,18 @@ namespace Aspose.Email.Storage.Mbox
                 string from = "From " + (sender == null ? "MAILER-DAEMON" : sender.Address) + " " +
                     mime.Date.UtcDateTime.ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.InvariantCulture) + "\n";
                 byte[] entry = Bytes.GetBytes(from + text + "\n");
-                file.Write(entry, 0, entry.Length);
+                using (FileStream file = new FileStream(path, FileMode.Append, FileAccess.Write))
+                {
+                    file.Write(entry, 0, entry.Length);
+                }
             }
-            file.Flush(true);
         }
 
+        /// <summary>
+        /// Nothing stays open between messages.
+        /// </summary>
         public override void Dispose()
         {
-            file.Dispose();
         }
     }
 }
