@@ -384,18 +384,18 @@ namespace TgzToPstConvertor
         private void btnCreatePST_Click(object sender, EventArgs e)
         {
             // The PST output must end in .pst and single mbox output in .mbox. Folder outputs
-            // reject any text containing '.', including folder paths with a dot in them.
+            // reject a path with a file extension.
             if (rdPST.Checked == true && txtOutput.Text.Trim().ToLower().EndsWith(".pst") == false)
             {
                 MessageBox.Show("Please select valid PST file.");
             }
             else if (rdMBox.Checked == true && rdSingleMBox.Checked == true && txtOutput.Text.Trim().ToLower().EndsWith(".mbox") == false)
             {
-                MessageBox.Show("Please select valid folder for multiple mbox files.");
+                MessageBox.Show("Please select valid MBox file.");
             }
             else if ((rdEML.Checked == true || rdEMLx.Checked == true || rdMSG.Checked == true ||
                 rdHTML.Checked == true || rdMHTML.Checked == true || rdVCard.Checked == true ||
-                rdCalander.Checked == true || rdMBox.Checked == true && rdMultipleMBox.Checked == true) && txtOutput.Text.Trim().Contains(".") == true)
+                rdCalander.Checked == true || rdMBox.Checked == true && rdMultipleMBox.Checked == true) && Path.HasExtension(txtOutput.Text.Trim()) == true)
             {
                 MessageBox.Show("Please select valid folder for creating the desired files.");
             }
@@ -462,6 +462,8 @@ namespace TgzToPstConvertor
         {
             try
             {
+                BindLabel("Processing...");
+
                 // Stays null for every output but PST, and is only touched when outputType is
                 // "pst".
                 Aspose.Email.Storage.Pst.PersonalStorage pst = null;
@@ -480,9 +482,14 @@ namespace TgzToPstConvertor
                     GFolderinfoCON = pst.GetPredefinedFolder(Aspose.Email.Storage.Pst.StandardIpmFolder.Contacts);
                 }
 
-                // TotalMessages counts from 0 during a run, so with the post-increment below, each
-                // update shows the number of files handled before the current one.
-                TotalMessages = 0;
+                // TotalMessages counts from 1 during a run, so with the post-increment below, each
+                // update shows the number of files handled so far.
+                TotalMessages = 1;
+
+                if (Program.outputType == "mbox" && Program.MBoxType == "single")
+                {
+                    Create_MBOX_From_EML_Single(Program.outputLocation, null, true, false);
+                }
 
                 for (int i = 0; i < Program.arrSelectedFolders.Count; i++)
                 {
@@ -571,13 +578,13 @@ namespace TgzToPstConvertor
                         }
 
                         BindLabel("Processing....." + newPath);
-
-                        if (Program.outputType == "mbox" && Program.MBoxType == "single")
-                        {
-                            Create_MBOX_From_EML_Single(null, null, false, true);
-                        }
                         BindAllGrid(DirName, Folderinfo);
                     }
+                }
+
+                if (Program.outputType == "mbox" && Program.MBoxType == "single")
+                {
+                    Create_MBOX_From_EML_Single(null, null, false, true);
                 }
 
                 if (Program.outputType == "pst")
@@ -783,10 +790,10 @@ namespace TgzToPstConvertor
                     {
                         try
                         {
-                            string strEvent = Program.getBetweenString(str, "metadata\":", "ee\",");
-                            // The metadata is lowercased so key lookups ignore case. The
-                            // description body therefore comes out in lower case as well.
-                            strEvent = strEvent.ToLower();
+                            // Keys are looked up in a lowercased copy of the metadata, so they
+                            // ignore case; the description is cut from the text as it was.
+                            string strEventText = Program.getBetweenString(str, "metadata\":", "ee\",");
+                            string strEvent = strEventText.ToLower();
 
                             calanderclass calander = new calanderclass();
                             calander.SNo = incrZ++;
@@ -839,7 +846,7 @@ namespace TgzToPstConvertor
                                             int KeyEvent2index = strEvent.IndexOf(":", KeyEventindex + KeyEventlen);
                                             string SEvent3 = strEvent.Substring(KeyEventindex + KeyEventlen, KeyEvent2index - KeyEventlen - KeyEventindex);
 
-                                            calander.desc = mapicalendar.Body = strEvent.Substring(KeyEvent2index + 1, Convert.ToInt32(SEvent3));
+                                            calander.desc = mapicalendar.Body = strEventText.Substring(KeyEvent2index + 1, Convert.ToInt32(SEvent3));
                                         }
                                         catch
                                         {
@@ -960,11 +967,11 @@ namespace TgzToPstConvertor
                         {
                         }
 
-                        // Contacts metadata is taken from between these two markers and
-                        // lowercased, so every parsed contact value (names, e-mail addresses,
-                        // URLs) is stored in lower case.
-                        string strEvent1 = Program.getBetweenString(str, "metadata\":\"d3:fldd", "e1:vi10ee");
-                        strEvent1 = strEvent1.ToLower();
+                        // Contacts metadata is taken from between these two markers. Keys are
+                        // looked up in a lowercased copy, and values are cut from the text as it
+                        // was, so they keep their case.
+                        string strEvent1Text = Program.getBetweenString(str, "metadata\":\"d3:fldd", "e1:vi10ee");
+                        string strEvent1 = strEvent1Text.ToLower();
 
                         conclass c = new conclass();
                         c.SNo = incrZ++;
@@ -1000,7 +1007,7 @@ namespace TgzToPstConvertor
                             int KeyEvent2index = strEvent1.IndexOf(":", KeyEventindex + KeyEventlen);
                             string SEvent3 = strEvent1.Substring(KeyEventindex + KeyEventlen, KeyEvent2index - KeyEventlen - KeyEventindex);
 
-                            string SEvent4 = strEvent1.Substring(KeyEvent2index + 1, Convert.ToInt32(SEvent3));
+                            string SEvent4 = strEvent1Text.Substring(KeyEvent2index + 1, Convert.ToInt32(SEvent3));
 
                             temp1 = pf.Name.ToLower();
 
@@ -1085,9 +1092,9 @@ namespace TgzToPstConvertor
                             mapicontact.PhysicalAddresses.HomeAddress.PostalCode = c.homepostalcode_value;
                         }
 
-                        if (string.IsNullOrEmpty(c.homepostalcode_value) == false)
+                        if (string.IsNullOrEmpty(c.homephone_value) == false)
                         {
-                            mapicontact.Telephones.HomeTelephoneNumber = c.homepostalcode_value;
+                            mapicontact.Telephones.HomeTelephoneNumber = c.homephone_value;
                         }
 
                         if (string.IsNullOrEmpty(c.workcity_value) == false)
@@ -1115,9 +1122,9 @@ namespace TgzToPstConvertor
                             mapicontact.PhysicalAddresses.WorkAddress.PostalCode = c.workpostalcode_value;
                         }
 
-                        if (string.IsNullOrEmpty(c.workfax) == false)
+                        if (string.IsNullOrEmpty(c.workfax_value) == false)
                         {
-                            mapicontact.ElectronicAddresses.BusinessFax = (MapiContactElectronicAddress)c.workfax;
+                            mapicontact.ElectronicAddresses.BusinessFax = (MapiContactElectronicAddress)c.workfax_value;
                         }
 
                         try
