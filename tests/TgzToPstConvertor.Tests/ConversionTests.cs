@@ -71,11 +71,11 @@ namespace TgzToPstConvertor.Tests
             string pst = output + ".pst";
             List<string> counts = Convert("pst", pst);
 
-            string listing = File.ReadAllText(pst);
-            Assert.Contains("Inbox\n    Message: Quarterly Report", listing.Replace("\r", ""));
+            string listing = File.ReadAllText(pst).Replace("\r", "");
+            Assert.Contains("Inbox\n    Message: Quarterly Report", listing);
             Assert.Contains("Message: Lunch Plans", listing);
-            Assert.Contains("Calendar\n    Appointment: Team Meeting | Start: 2026-01-05T10:00:00 | End: 2026-01-05T11:30:00", listing.Replace("\r", ""));
-            Assert.Contains("Contacts\n    Contact: Alice Smith | E-mail: alice@example.com", listing.Replace("\r", ""));
+            Assert.Contains("Calendar\n    Appointment: Team Meeting | Start: 2026-01-05T10:00:00 | End: 2026-01-05T11:30:00", listing);
+            Assert.Contains("Contacts\n    Contact: Alice Smith | E-mail: alice@example.com", listing);
             Assert.Equal(new[] { "Processed 1 messages", "Processed 2 messages", "Processed 3 messages", "Processed 4 messages", "Pst Successfully Created." }, counts);
         }
 
