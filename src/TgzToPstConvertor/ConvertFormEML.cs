@@ -59,6 +59,10 @@ namespace TgzToPstConvertor
         /// field.
         /// </summary>
         private MboxStorageWriter writer = null;
+        /// <summary>
+        /// The multiple mbox writers of a run, one for each inbox.mbox, closed when the run ends.
+        /// </summary>
+        private Dictionary<string, MboxStorageWriter> mboxWriters = new Dictionary<string, MboxStorageWriter>();
 
         public ConvertFormEML()
         {
@@ -585,6 +589,16 @@ namespace TgzToPstConvertor
                 if (Program.outputType == "mbox" && Program.MBoxType == "single")
                 {
                     Create_MBOX_From_EML_Single(null, null, false, true);
+                }
+
+                if (Program.outputType == "mbox" && Program.MBoxType == "multiple")
+                {
+                    foreach (MboxStorageWriter mboxWriter in mboxWriters.Values)
+                    {
+                        writer = mboxWriter;
+                        Create_MBOX_From_EML_Multiple(null, null, false, true);
+                    }
+                    mboxWriters.Clear();
                 }
 
                 if (Program.outputType == "pst")
@@ -1182,7 +1196,15 @@ namespace TgzToPstConvertor
                     {
                         // Non-message files in message folders reach none of the branches and are
                         // only counted.
-                        Aspose.Email.MailMessage mailMessage = Aspose.Email.MailMessage.Load(dir.Trim(), new EmlLoadOptions());
+                        // A message that fails to load stays null and is only counted.
+                        Aspose.Email.MailMessage mailMessage = null;
+                        try
+                        {
+                            mailMessage = Aspose.Email.MailMessage.Load(dir.Trim(), new EmlLoadOptions());
+                        }
+                        catch
+                        {
+                        }
 
                         if (Program.outputType == "mbox" && Program.MBoxType == "multiple")
                         {
@@ -1198,17 +1220,17 @@ namespace TgzToPstConvertor
                                     Directory.CreateDirectory(folder);
                                 }
 
-                                // Each output directory gets one file named inbox.mbox. A writer
-                                // is opened only when that file does not exist yet, and every
-                                // message is written to whatever writer the shared field holds at
-                                // that moment.
+                                // Each output directory gets one file named inbox.mbox. Its
+                                // writer is opened for the first message of the run that goes
+                                // there, and each message is written with its directory's writer.
                                 string fl = "inbox";
                                 fl = folder + "\\" + fl;
                                 fl = fl.Replace("\\\\", "\\") + ".mbox";
 
-                                if (File.Exists(fl) == false)
+                                if (mboxWriters.TryGetValue(fl, out writer) == false)
                                 {
                                     Create_MBOX_From_EML_Multiple(fl, null, true, false);
+                                    mboxWriters.Add(fl, writer);
                                 }
                                 Create_MBOX_From_EML_Multiple(null, mailMessage, false, false);
                             }
@@ -1245,9 +1267,8 @@ namespace TgzToPstConvertor
                                 string flm = Program.outputLocation + "\\" + dir.Replace(Program.TopFolder, string.Empty);
                                 flm = flm.Replace("/", "\\");
 
-                                // The output extension is chosen by replacing ".eml" in the path
-                                // with the output type.
-                                flm = flm.Replace(".eml", "." + Program.outputType);
+                                // The output file takes the output type as its extension.
+                                flm = Path.ChangeExtension(flm, Program.outputType);
                                 if (Directory.Exists(Path.GetDirectoryName(flm)) == false)
                                 {
                                     Directory.CreateDirectory(Path.GetDirectoryName(flm));
@@ -1378,17 +1399,14 @@ namespace TgzToPstConvertor
             {
                 if (isStart == true)
                 {
-                    // isStart replaces the shared writer reference. A new writer is created only
-                    // when outPath does not exist yet; otherwise the field stays null and writes
-                    // fall into the catch below.
+                    // isStart replaces the shared writer reference with a new writer, which
+                    // replaces an existing outPath. If it cannot be created, the field stays null
+                    // and writes fall into the catch below.
                     writer = null;
 
                     try
                     {
-                        if (File.Exists(outPath) == false)
-                        {
-                            writer = new MboxrdStorageWriter(outPath, false);
-                        }
+                        writer = new MboxrdStorageWriter(outPath, false);
                     }
                     catch
                     {
@@ -1432,10 +1450,7 @@ namespace TgzToPstConvertor
 
                     try
                     {
-                        if (File.Exists(outPath) == false)
-                        {
-                            writer = new MboxrdStorageWriter(outPath, false);
-                        }
+                        writer = new MboxrdStorageWriter(outPath, false);
                     }
                     catch
                     {

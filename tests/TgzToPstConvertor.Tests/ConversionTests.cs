@@ -32,6 +32,9 @@ namespace TgzToPstConvertor.Tests
                 "Subject: Quarterly Report\nDate: Mon, 05 Jan 2026 09:30:00 +0000\nContent-Type: text/html\n\n<p>Hello <b>Bob</b></p>\nFrom the desk of Alice\n");
             File.WriteAllText(Path.Combine(top, "Inbox", "Sub", "b.eml"), "From: carol@example.com\nTo: bob@example.com\n" +
                 "Subject: Lunch Plans\nDate: Tue, 06 Jan 2026 12:00:00 +0000\n\nShall we meet at noon?\n");
+            // Sorted among the others, bad.eml comes before Sub and z.emlx after it.
+            File.WriteAllText(Path.Combine(top, "Inbox", "bad.eml"), string.Empty);
+            File.WriteAllText(Path.Combine(top, "Inbox", "z.emlx"), "From: dave@example.com\nSubject: Zebra Notes\n\nStripes\n");
             File.WriteAllText(Path.Combine(top, "Calendar", "ev.meta"), "{\"subject\":\"Team Meeting\",\"metadata\":\"d" + Meta("desc", "Bring The Slides") +
                 Meta("st", "TZID=Europe/X:20260105T100000") + Meta("et", "TZID=Europe/X:20260105T113000") + "ee\",\"x\":1}");
             File.WriteAllText(Path.Combine(top, "Contacts", "c.meta"), "{\"metadata\":\"d3:fldd" + Meta("fullname", "Alice Smith") + Meta("email", "alice@example.com") +
@@ -76,7 +79,9 @@ namespace TgzToPstConvertor.Tests
             Assert.Contains("Message: Lunch Plans", listing);
             Assert.Contains("Calendar\n    Appointment: Team Meeting | Start: 2026-01-05T10:00:00 | End: 2026-01-05T11:30:00", listing);
             Assert.Contains("Contacts\n    Contact: Alice Smith | E-mail: alice@example.com", listing);
-            Assert.Equal(new[] { "Processed 1 messages", "Processed 2 messages", "Processed 3 messages", "Processed 4 messages", "Pst Successfully Created." }, counts);
+            Assert.Contains("Message: Zebra Notes", listing);
+            Assert.Equal(new[] { "Processed 1 messages", "Processed 2 messages", "Processed 3 messages", "Processed 4 messages", "Processed 5 messages",
+                "Processed 6 messages", "Pst Successfully Created." }, counts);
         }
 
         [Theory]
@@ -92,8 +97,9 @@ namespace TgzToPstConvertor.Tests
             Encoding encoding = outputType == "msg" ? Encoding.Unicode : Encoding.UTF8;
             Assert.Contains(expected, File.ReadAllText(Path.Combine(output, "Inbox", "a." + outputType), encoding));
             Assert.True(File.Exists(Path.Combine(output, "Inbox", "Sub", "b." + outputType)));
+            Assert.True(File.Exists(Path.Combine(output, "Inbox", "z." + outputType)));
             Assert.False(Directory.Exists(Path.Combine(output, "Calendar")));
-            Assert.Equal(new[] { "Processed 1 messages", "Processed 2 messages", "Required Files Successfully Created." }, counts);
+            Assert.Equal(new[] { "Processed 1 messages", "Processed 2 messages", "Processed 3 messages", "Processed 4 messages", "Required Files Successfully Created." }, counts);
         }
 
         [Fact]
@@ -131,19 +137,23 @@ namespace TgzToPstConvertor.Tests
             Assert.StartsWith("From alice@example.com Mon Jan 05 09:30:00 2026\n", inbox);
             Assert.Contains("\n>From the desk of Alice\n", inbox);
             Assert.DoesNotContain("Lunch Plans", inbox);
+            Assert.Contains("Subject: Zebra Notes", inbox);
             Assert.Contains("Subject: Lunch Plans", Read("Inbox", "Sub", "inbox.mbox"));
         }
 
         [Fact]
         public void SingleMboxHoldsEveryMessage()
         {
+            // The file chosen in the save dialog may already exist; the dialog asks to replace it.
             string mbox = output + ".mbox";
+            File.WriteAllText(mbox, "old");
             List<string> counts = Convert("mbox", mbox, "single");
 
             string text = File.ReadAllText(mbox);
             Assert.Contains("Subject: Quarterly Report", text);
             Assert.Contains("Subject: Lunch Plans", text);
-            Assert.Equal(new[] { "Processed 1 messages", "Processed 2 messages", "Required Files Successfully Created." }, counts);
+            Assert.Contains("Subject: Zebra Notes", text);
+            Assert.Equal(new[] { "Processed 1 messages", "Processed 2 messages", "Processed 3 messages", "Processed 4 messages", "Required Files Successfully Created." }, counts);
         }
 
         [Fact]
