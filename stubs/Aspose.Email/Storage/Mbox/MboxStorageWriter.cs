@@ -21,21 +21,19 @@ namespace Aspose.Email.Storage.Mbox
     {
         // Latin-1 maps each byte to one character, so the message's bytes pass through unchanged.
         private static readonly Encoding Bytes = Encoding.GetEncoding("iso-8859-1");
-        private readonly string path;
+        private readonly FileStream file;
 
         /// <summary>
-        /// Creates the file, or with append adds to the end of an existing one. The file is opened
-        /// only while a message is written, so it can be read at any time.
+        /// Creates the file, or with append adds to the end of an existing one.
         /// </summary>
         public MboxrdStorageWriter(string path, bool append)
         {
-            this.path = path;
-            new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write).Dispose();
+            file = new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
         }
 
         /// <summary>
         /// Appends a "From " line with the sender and date, then the message with one more '>'
-        /// before each line that matches ^>*From , and closes the file.
+        /// before each line that matches ^>*From , and flushes it to disk.
         /// </summary>
         public override void WriteMessage(MailMessage message)
         {
@@ -55,18 +53,14 @@ namespace Aspose.Email.Storage.Mbox
                 string from = "From " + (sender == null ? "MAILER-DAEMON" : sender.Address) + " " +
                     mime.Date.UtcDateTime.ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.InvariantCulture) + "\n";
                 byte[] entry = Bytes.GetBytes(from + text + "\n");
-                using (FileStream file = new FileStream(path, FileMode.Append, FileAccess.Write))
-                {
-                    file.Write(entry, 0, entry.Length);
-                }
+                file.Write(entry, 0, entry.Length);
             }
+            file.Flush(true);
         }
 
-        /// <summary>
-        /// Nothing stays open between messages.
-        /// </summary>
         public override void Dispose()
         {
+            file.Dispose();
         }
     }
 }
