@@ -574,8 +574,7 @@ namespace TgzToPstConvertor
                                     }
                                     else
                                     {
-                                        Aspose.Email.Storage.Pst.FolderInfo Folderinfo2 = Folderinfo.GetSubFolder(name);
-                                        Folderinfo = Folderinfo2 != null ? Folderinfo2 : Folderinfo.AddSubFolder(name);
+                                        Folderinfo = Folderinfo.GetSubFolder(name) ?? Folderinfo.AddSubFolder(name);
                                     }
                                 }
                             }                            
@@ -792,7 +791,6 @@ namespace TgzToPstConvertor
 
                 // SNo numbering restarts for each folder.
                 incrZ = 1;
-                int innerCount = 0;
 
                 foreach(var dir in dirs)                
                 {
@@ -839,7 +837,6 @@ namespace TgzToPstConvertor
                             {
                                 try
                                 {
-                                    string newstrEvent = string.Empty;
                                     // Same length-prefixed layout as the contacts metadata: for
                                     // ":desc5:hello", SEvent3 is "5" and the description is
                                     // "hello". A missing key skips that field.
@@ -1001,7 +998,6 @@ namespace TgzToPstConvertor
                         PropertyInfo[] pfi = c.GetType().GetProperties();
                         foreach (PropertyInfo pf in pfi)
                         {
-                            string temp1 = string.Empty;
                             string KeyEvent = ":" + pf.Name.ToLower();
                             int KeyEventlen = KeyEvent.Length;
 
@@ -1023,10 +1019,8 @@ namespace TgzToPstConvertor
 
                             string SEvent4 = strEvent1Text.Substring(KeyEvent2index + 1, Convert.ToInt32(SEvent3));
 
-                            temp1 = pf.Name.ToLower();
-
                             PropertyInfo t2p = typ.GetProperty(pf.Name.ToLower());
-                            t2p.SetValue(c, temp1, null);
+                            t2p.SetValue(c, pf.Name.ToLower(), null);
 
                             PropertyInfo t2p1 = typ.GetProperty(pf.Name.ToLower() + "_value");
                             t2p1.SetValue(c, SEvent4, null);
