@@ -46,7 +46,7 @@ namespace TgzToPstConvertor
 
         private int TotalMessages = 1;
 
-        private int incrZ = 1;
+        private int nextSNo = 1;
         private ProgressBar progressBar1;
         private ProgressBar progressBar2;
         private RadioButton rdMBox;
@@ -774,7 +774,7 @@ namespace TgzToPstConvertor
             try
             {
                 // "*.*" with AllDirectories returns every file in the folder and its subfolders.
-                string[] dirs = GetMyFiles(DirName, "*.*", System.IO.SearchOption.AllDirectories);
+                string[] files = GetMyFiles(DirName, "*.*", System.IO.SearchOption.AllDirectories);
 
                 bool isCON = false;
                 bool isCAL = false;
@@ -790,13 +790,13 @@ namespace TgzToPstConvertor
                 }
 
                 // SNo numbering restarts for each folder.
-                incrZ = 1;
+                nextSNo = 1;
 
-                foreach(var dir in dirs)                
+                foreach(var file in files)                
                 {
                     // The whole file is read before any branch runs. This is what lets a contacts
                     // .meta file be deleted below while its text is still parsed from str.
-                    string str = System.IO.File.ReadAllText(dir);
+                    string str = System.IO.File.ReadAllText(file);
 
                     if (isCAL == true)
                     {
@@ -808,7 +808,7 @@ namespace TgzToPstConvertor
                             string strEvent = strEventText.ToLower();
 
                             calanderclass calander = new calanderclass();
-                            calander.SNo = incrZ++;
+                            calander.SNo = nextSNo++;
                             MapiCalendar mapicalendar = new MapiCalendar();
                             string key = string.Empty;
 
@@ -828,19 +828,19 @@ namespace TgzToPstConvertor
 
                             }
 
-                            ArrayList IfLength = new ArrayList();
-                            IfLength.Add("desc");
-                            IfLength.Add("st");
-                            IfLength.Add("et");
+                            ArrayList eventKeys = new ArrayList();
+                            eventKeys.Add("desc");
+                            eventKeys.Add("st");
+                            eventKeys.Add("et");
 
-                            foreach (string value in IfLength)
+                            foreach (string eventKey in eventKeys)
                             {
                                 try
                                 {
                                     // Same length-prefixed layout as the contacts metadata: for
-                                    // ":desc5:hello", SEvent3 is "5" and the description is
+                                    // ":desc5:hello", lengthText is "5" and the description is
                                     // "hello". A missing key skips that field.
-                                    string KeyEvent = ":" + value;
+                                    string KeyEvent = ":" + eventKey;
                                     int KeyEventlen = KeyEvent.Length;
 
                                     int KeyEventindex = strEvent.IndexOf(KeyEvent);
@@ -850,14 +850,14 @@ namespace TgzToPstConvertor
                                         continue;
                                     }
 
-                                    if (value == "desc")
+                                    if (eventKey == "desc")
                                     {
                                         try
                                         {
-                                            int KeyEvent2index = strEvent.IndexOf(":", KeyEventindex + KeyEventlen);
-                                            string SEvent3 = strEvent.Substring(KeyEventindex + KeyEventlen, KeyEvent2index - KeyEventlen - KeyEventindex);
+                                            int lengthEndIndex = strEvent.IndexOf(":", KeyEventindex + KeyEventlen);
+                                            string lengthText = strEvent.Substring(KeyEventindex + KeyEventlen, lengthEndIndex - KeyEventlen - KeyEventindex);
 
-                                            calander.desc = mapicalendar.Body = strEventText.Substring(KeyEvent2index + 1, Convert.ToInt32(SEvent3));
+                                            calander.desc = mapicalendar.Body = strEventText.Substring(lengthEndIndex + 1, Convert.ToInt32(lengthText));
                                         }
                                         catch
                                         {
@@ -868,12 +868,12 @@ namespace TgzToPstConvertor
                                     {
                                         try
                                         {
-                                            int KeyEvent2index = strEvent.IndexOf(":", KeyEventindex + KeyEventlen);
-                                            string SEvent3 = strEvent.Substring(KeyEventindex + KeyEventlen, KeyEvent2index - KeyEventlen - KeyEventindex);
+                                            int lengthEndIndex = strEvent.IndexOf(":", KeyEventindex + KeyEventlen);
+                                            string lengthText = strEvent.Substring(KeyEventindex + KeyEventlen, lengthEndIndex - KeyEventlen - KeyEventindex);
 
-                                            string SEvent4 = strEvent.Substring(KeyEvent2index + 1, Convert.ToInt32(SEvent3));
+                                            string valueText = strEvent.Substring(lengthEndIndex + 1, Convert.ToInt32(lengthText));
 
-                                            string[] strDATETIME = SEvent4.Split(':');
+                                            string[] strDATETIME = valueText.Split(':');
 
                                             // Only the part after the first ':' of the value holds
                                             // the timestamp. Its first 13 characters are 8 date
@@ -914,7 +914,7 @@ namespace TgzToPstConvertor
 
                                                 }
 
-                                                if (value == "st")
+                                                if (eventKey == "st")
                                                 {
                                                     calander.st = DT ;
                                                     mapicalendar.StartDate = DT;
@@ -947,16 +947,16 @@ namespace TgzToPstConvertor
                                 // plus "\Calendar\a.meta" gives "D:\out\\Calendar\a.ics", and the
                                 // next replacements turn '/' into '\' and collapse the doubled
                                 // separator.
-                                string fluca = Program.outputLocation + "\\" + dir.Replace(Program.TopFolder, string.Empty).Replace(".meta", ".ics");
-                                fluca = fluca.Replace("/", "\\");
-                                fluca = fluca.Replace("\\\\", "\\");
+                                string icsFile = Program.outputLocation + "\\" + file.Replace(Program.TopFolder, string.Empty).Replace(".meta", ".ics");
+                                icsFile = icsFile.Replace("/", "\\");
+                                icsFile = icsFile.Replace("\\\\", "\\");
 
-                                if (Directory.Exists(Path.GetDirectoryName(fluca)) == false)
+                                if (Directory.Exists(Path.GetDirectoryName(icsFile)) == false)
                                 {
-                                    Directory.CreateDirectory(Path.GetDirectoryName(fluca));
+                                    Directory.CreateDirectory(Path.GetDirectoryName(icsFile));
                                 }
 
-                                ExtractCalendar(mapicalendar, fluca);
+                                ExtractCalendar(mapicalendar, icsFile);
                             }
                         }
                         catch
@@ -969,9 +969,9 @@ namespace TgzToPstConvertor
                         {
                             // Only .meta files whose path contains "tgzfiles" are deleted, and a
                             // failed delete does not stop the contact from being converted.
-                            if (dir.ToLower().Contains("tgzfiles") == true && dir.ToLower().EndsWith(".meta") == true)
+                            if (file.ToLower().Contains("tgzfiles") == true && file.ToLower().EndsWith(".meta") == true)
                             {
-                                File.Delete(dir);
+                                File.Delete(file);
                             }
                         }
                         catch
@@ -985,7 +985,7 @@ namespace TgzToPstConvertor
                         string strEvent1 = strEvent1Text.ToLower();
 
                         conclass c = new conclass();
-                        c.SNo = incrZ++;
+                        c.SNo = nextSNo++;
 
                         System.Type typ = c.GetType();
 
@@ -1014,16 +1014,16 @@ namespace TgzToPstConvertor
                             // the key and the next colon is "5", and the next 5 characters,
                             // "alice", are the value. The length counts characters of the string,
                             // not bytes.
-                            int KeyEvent2index = strEvent1.IndexOf(":", KeyEventindex + KeyEventlen);
-                            string SEvent3 = strEvent1.Substring(KeyEventindex + KeyEventlen, KeyEvent2index - KeyEventlen - KeyEventindex);
+                            int lengthEndIndex = strEvent1.IndexOf(":", KeyEventindex + KeyEventlen);
+                            string lengthText = strEvent1.Substring(KeyEventindex + KeyEventlen, lengthEndIndex - KeyEventlen - KeyEventindex);
 
-                            string SEvent4 = strEvent1Text.Substring(KeyEvent2index + 1, Convert.ToInt32(SEvent3));
+                            string valueText = strEvent1Text.Substring(lengthEndIndex + 1, Convert.ToInt32(lengthText));
 
-                            PropertyInfo t2p = typ.GetProperty(pf.Name.ToLower());
-                            t2p.SetValue(c, pf.Name.ToLower(), null);
+                            PropertyInfo nameProperty = typ.GetProperty(pf.Name.ToLower());
+                            nameProperty.SetValue(c, pf.Name.ToLower(), null);
 
-                            PropertyInfo t2p1 = typ.GetProperty(pf.Name.ToLower() + "_value");
-                            t2p1.SetValue(c, SEvent4, null);
+                            PropertyInfo valueProperty = typ.GetProperty(pf.Name.ToLower() + "_value");
+                            valueProperty.SetValue(c, valueText, null);
                         }
 
                         MapiContact mapicontact = new MapiContact();
@@ -1169,16 +1169,16 @@ namespace TgzToPstConvertor
                             }
                             else if (Program.outputType == "vcf")
                             {
-                                string fluco = Program.outputLocation + "\\" + dir.Replace(Program.TopFolder, string.Empty).Replace(".meta", ".vcf");
-                                fluco = fluco.Replace("/", "\\");
-                                fluco = fluco.Replace("\\\\", "\\");
+                                string vcfFile = Program.outputLocation + "\\" + file.Replace(Program.TopFolder, string.Empty).Replace(".meta", ".vcf");
+                                vcfFile = vcfFile.Replace("/", "\\");
+                                vcfFile = vcfFile.Replace("\\\\", "\\");
 
-                                if (Directory.Exists(Path.GetDirectoryName(fluco)) == false)
+                                if (Directory.Exists(Path.GetDirectoryName(vcfFile)) == false)
                                 {
-                                    Directory.CreateDirectory(Path.GetDirectoryName(fluco));
+                                    Directory.CreateDirectory(Path.GetDirectoryName(vcfFile));
                                 }
 
-                                ExtractVCard(mapicontact, fluco);
+                                ExtractVCard(mapicontact, vcfFile);
                             }
                         }
                         catch
@@ -1186,7 +1186,7 @@ namespace TgzToPstConvertor
                         }
 
                     }
-                    else if (dir.ToLower().EndsWith(".eml") == true || dir.ToLower().EndsWith(".emlx") == true)
+                    else if (file.ToLower().EndsWith(".eml") == true || file.ToLower().EndsWith(".emlx") == true)
                     {
                         // Non-message files in message folders reach none of the branches and are
                         // only counted.
@@ -1194,7 +1194,7 @@ namespace TgzToPstConvertor
                         Aspose.Email.MailMessage mailMessage = null;
                         try
                         {
-                            mailMessage = Aspose.Email.MailMessage.Load(dir.Trim(), new EmlLoadOptions());
+                            mailMessage = Aspose.Email.MailMessage.Load(file.Trim(), new EmlLoadOptions());
                         }
                         catch
                         {
@@ -1204,7 +1204,7 @@ namespace TgzToPstConvertor
                         {
                             try
                             {
-                                string folder = Program.outputLocation + "\\" + dir.Replace(Program.TopFolder, string.Empty);
+                                string folder = Program.outputLocation + "\\" + file.Replace(Program.TopFolder, string.Empty);
                                 folder = folder.Replace("/", "\\");
                                 folder = folder.Replace("\\\\", "\\");
                                 folder = Path.GetDirectoryName(folder);
@@ -1217,14 +1217,14 @@ namespace TgzToPstConvertor
                                 // Each output directory gets one file named inbox.mbox. Its
                                 // writer is opened for the first message of the run that goes
                                 // there, and each message is written with its directory's writer.
-                                string fl = "inbox";
-                                fl = folder + "\\" + fl;
-                                fl = fl.Replace("\\\\", "\\") + ".mbox";
+                                string mboxFile = "inbox";
+                                mboxFile = folder + "\\" + mboxFile;
+                                mboxFile = mboxFile.Replace("\\\\", "\\") + ".mbox";
 
-                                if (mboxWriters.TryGetValue(fl, out writer) == false)
+                                if (mboxWriters.TryGetValue(mboxFile, out writer) == false)
                                 {
-                                    Create_MBOX_From_EML_Multiple(fl, null, true, false);
-                                    mboxWriters.Add(fl, writer);
+                                    Create_MBOX_From_EML_Multiple(mboxFile, null, true, false);
+                                    mboxWriters.Add(mboxFile, writer);
                                 }
                                 Create_MBOX_From_EML_Multiple(null, mailMessage, false, false);
                             }
@@ -1258,17 +1258,17 @@ namespace TgzToPstConvertor
                         {
                             try
                             {
-                                string flm = Program.outputLocation + "\\" + dir.Replace(Program.TopFolder, string.Empty);
-                                flm = flm.Replace("/", "\\");
+                                string messageFile = Program.outputLocation + "\\" + file.Replace(Program.TopFolder, string.Empty);
+                                messageFile = messageFile.Replace("/", "\\");
 
                                 // The output file takes the output type as its extension.
-                                flm = Path.ChangeExtension(flm, Program.outputType);
-                                if (Directory.Exists(Path.GetDirectoryName(flm)) == false)
+                                messageFile = Path.ChangeExtension(messageFile, Program.outputType);
+                                if (Directory.Exists(Path.GetDirectoryName(messageFile)) == false)
                                 {
-                                    Directory.CreateDirectory(Path.GetDirectoryName(flm));
+                                    Directory.CreateDirectory(Path.GetDirectoryName(messageFile));
                                 }
 
-                                SaveToFile(dir, flm);
+                                SaveToFile(file, messageFile);
                             }
                             catch
                             {
